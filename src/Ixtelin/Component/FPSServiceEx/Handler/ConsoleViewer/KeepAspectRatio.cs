@@ -1,0 +1,28 @@
+using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+using Ixtelin.Component.FPSServiceEx.Models;
+using Ixtelin.Component.FPSServiceEx.Service;
+
+namespace Ixtelin.Component.FPSServiceEx.Handler.ConsoleViewer
+{
+    /// <summary>
+    /// Enable/Disable KeepAspectRatio 
+    /// </summary>
+    [Export(typeof(IHandler))]
+    class KeepAspectRatio : BaseHandler
+    {
+        public override string Command => "KeepAspectRatio";
+
+        protected override async Task<HandleResult> DoExecuteAsync(int pid, string json)
+        {
+            var isEnable = false;
+            // The payload must be "true" or "false" in any case; anything else is ignored without
+            // touching the viewer.
+            var isBool = bool.TryParse(json, out isEnable);
+            if (!isBool) return null;
+            await FPSService.Instance.KeepAspectRatioAsync(isEnable);
+            // Returns null on both paths, so no result is sent back to the caller.
+            return null;
+        }
+    }
+}
