@@ -13,7 +13,7 @@ namespace Ixtelin.Component.FPSServiceEx
         {
             // Each call creates a new domain that is never unloaded here, so repeated calls keep
             // adding domains to the process.
-            AppDomain newDomain = AppDomain.CreateDomain($"{logName}Domain");
+            AppDomain newDomain = AppDomain.CreateDomain($"{logName}Domain", null, AppDomain.CurrentDomain.SetupInformation);
             newDomain.AssemblyLoad += Domain_AssemblyLoad;
             newDomain.UnhandledException += Domain_UnhandledException;
             newDomain.ProcessExit += Domain_ProcessExit;

@@ -4,6 +4,7 @@ using Ixtelin.Component.FPSServiceEx.Models.Account;
 using Ixtelin.Component.FPSServiceEx.Models.Account.Hitbox;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
@@ -19,9 +20,10 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
     {
         const string appToken = "YOUR_APP_TOKEN";
         const string appSecret = "YOUR_APP_SECRET";
+        static readonly string apiUrl = ConfigurationManager.AppSettings["HitboxApiUrl"];
         public static string GetLoginUrl()
         {
-            return string.Format("https://api.hitbox.tv/oauth/login?app_token={0}", appToken);
+            return string.Format("{0}/oauth/login?app_token={1}", apiUrl, appToken);
         }
 
         internal static async Task<NetworkResult<HitboxInfo>> GetUserInfo(string token)
@@ -29,7 +31,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             var responsStr = string.Empty;
             try
             {
-                var url = string.Format("https://api.hitbox.tv/userfromtoken/{0}", token);
+                var url = string.Format("{0}/userfromtoken/{1}", apiUrl, token);
                 var httpClient = CreateHttpClient();
                 var response = await httpClient.GetAsync(url);
                 // The response is read after the client is disposed; this relies on the content

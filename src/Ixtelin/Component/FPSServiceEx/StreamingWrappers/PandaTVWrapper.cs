@@ -1,6 +1,5 @@
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Models.Account;
-using Ixtelin.Component.FPSServiceEx.Models.Account.PandaTV;
 using Ixtelin.Kel.Model.FPS;
 using System;
 using System.ComponentModel.Composition;

@@ -21,8 +21,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler.ConsoleViewer
             var isBool = bool.TryParse(json, out isEnable);
             if (!isBool) return null;
             await FPSService.Instance.KeepAspectRatioAsync(isEnable);
-            // Returns null on both paths, so no result is sent back to the caller.
-            return null;
+            return new HandleResult();
         }
     }
 }

@@ -1,0 +1,8 @@
+namespace Ixtelin.Component.FPSServiceEx.Models.Account.Hitbox
+{
+    public class HitboxLoginParameter
+    {
+        public string login { get; set; }
+        public string pass { get; set; }
+    }
+}

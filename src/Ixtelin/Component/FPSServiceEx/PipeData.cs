@@ -1,0 +1,8 @@
+namespace Ixtelin.Component.FPSServiceEx
+{
+    public class PipeData
+    {
+        public string Type { get; set; }
+        public string DataInfo { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixtelin.Kel.Model.FPS
+{
+    public enum StreamingPlatform
+    {
+        Custom,
+        Hitbox,
+        PandaTV
+    }
+}
