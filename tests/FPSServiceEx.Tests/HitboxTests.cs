@@ -91,7 +91,7 @@ namespace FPSServiceEx.Tests
                 FPSService.Instance.LastGameTitleInfo = new GameTitleInfo() { Status = "Live now", GameName = "League of Legends" };
                 var engine = ServiceTests.WatchEngine();
                 Assert.Equal(StartStreamingResult.Success, await hitbox.StartStreamingAsync(new XsplitGame()));
-                Assert.True(SpinWait.SpinUntil(() => site.Channels["streamer"].MediaStatus == "Live now", 5000));
+                Assert.True(SpinWait.SpinUntil(() => site.Channels["streamer"].MediaStatus == "Live now" && engine.ToString().Contains("sharelink"), 5000));
                 Assert.Equal("12", site.Channels["streamer"].MediaCategoryId);
                 Assert.Contains(@"streaming\service-name = custom", engine.ToString());
                 Assert.Contains($@"streaming\custom\streamname = streamer?key={site.Channels["streamer"].StreamKey}", engine.ToString());

@@ -88,7 +88,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
 
         public Task CloseChatAsync()
         {
-            return Task.FromResult(false);
+            return Task.CompletedTask;
         }
 
         public Task<bool> SendChatMessageAsync(string msg)
