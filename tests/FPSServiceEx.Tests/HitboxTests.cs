@@ -91,13 +91,12 @@ namespace FPSServiceEx.Tests
                 FPSService.Instance.LastGameTitleInfo = new GameTitleInfo() { Status = "Live now", GameName = "League of Legends" };
                 var engine = ServiceTests.WatchEngine();
                 Assert.Equal(StartStreamingResult.Success, await hitbox.StartStreamingAsync(new XsplitGame()));
-                Assert.True(SpinWait.SpinUntil(() => site.Channels["streamer"].MediaStatus == "Live now" && engine.ToString().Contains("sharelink"), 5000));
+                Assert.Matches(@"(?s)streaming\\custom\\sharelink = http://www\.hitbox\.tv/streamer.*streaming\\state = start", engine.ToString());
+                Assert.True(SpinWait.SpinUntil(() => site.Channels["streamer"].MediaStatus == "Live now", 5000));
                 Assert.Equal("12", site.Channels["streamer"].MediaCategoryId);
                 Assert.Contains(@"streaming\service-name = custom", engine.ToString());
                 Assert.Contains($@"streaming\custom\streamname = streamer?key={site.Channels["streamer"].StreamKey}", engine.ToString());
                 Assert.Contains(@"streaming\custom\rtmpurl = rtmp://127.0.0.1/us-east", engine.ToString());
-                Assert.Contains(@"streaming\custom\sharelink = http://www.hitbox.tv/streamer", engine.ToString());
-                Assert.Contains(@"streaming\state = start", engine.ToString());
                 Assert.True(await hitbox.StopStreamingAsync());
                 Assert.EndsWith("streaming\\state = stop" + Environment.NewLine, engine.ToString());
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -92,20 +93,23 @@ namespace FPSServiceEx.Tests
         }
 
         [Fact]
-        public void ServerSplitsTypeFromJson()
+        public void ServerSplitsTypeFromJsonOfAMessageThatArrivesInChunks()
         {
             var server = new NamePipeHelper();
             var received = new BlockingCollection<PipeData>();
             server.ReceivePipeData += (sender, e) => received.Add(e);
             server.CreateServer("FPSServiceEx.Tests");
-            var client = new NamePipeHelper();
-            client.CreateClient("FPSServiceEx.Tests");
-            client.Send("Title", new { Status = "live" });
+            var client = new NamedPipeClientStream("FPSServiceEx.Tests");
+            client.Connect();
+            var message = Encoding.Unicode.GetBytes("Title)(*&^%$#{\"Status\":\"live\"}");
+            client.Write(new byte[] { 0, (byte)message.Length }.Concat(message.Take(10)).ToArray(), 0, 12);
+            Thread.Sleep(200);
+            client.Write(message, 10, message.Length - 10);
             PipeData data;
             Assert.True(received.TryTake(out data, 5000));
             Assert.Equal("Title", data.Type);
             Assert.Equal("{\"Status\":\"live\"}", data.DataInfo);
-            client.Clean();
+            client.Dispose();
             server.Clean();
         }
     }

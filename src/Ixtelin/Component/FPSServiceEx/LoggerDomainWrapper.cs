@@ -11,8 +11,8 @@ namespace Ixtelin.Component.FPSServiceEx
     {
         internal Logger IntitlizeDebugLog(string logName)
         {
-            // Each call creates a new domain that is never unloaded here, so repeated calls keep
-            // adding domains to the process.
+            // Each call creates a new domain, unloaded here only when the logger can't be made in
+            // it, so repeated calls keep adding domains to the process.
             AppDomain newDomain = AppDomain.CreateDomain($"{logName}Domain", null, AppDomain.CurrentDomain.SetupInformation);
             newDomain.AssemblyLoad += Domain_AssemblyLoad;
             newDomain.UnhandledException += Domain_UnhandledException;
@@ -28,7 +28,11 @@ namespace Ixtelin.Component.FPSServiceEx
                     "Ixtelin.Component.FPSServiceEx.Logger") as Logger;
                 return logger;
             }
-            catch (Exception e) { return null; }
+            catch (Exception e)
+            {
+                AppDomain.Unload(newDomain);
+                return null;
+            }
         }
 
         private void Domain_FirstChanceException(object sender, FirstChanceExceptionEventArgs e)

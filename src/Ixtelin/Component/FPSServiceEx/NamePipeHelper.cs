@@ -85,12 +85,18 @@ namespace Ixtelin.Component.FPSServiceEx
                             Type = datas[0],
                             DataInfo = datas.Length > 1 ? datas[1] : null
                         };
-                        RaiseReceivePipeData(tmp);
+                        try
+                        {
+                            RaiseReceivePipeData(tmp);
+                        }
+                        catch (Exception e)
+                        {
+                            // A handler that throws loses only its own message.
+                        }
                     }
                     catch (Exception e)
                     {
-                        // Any read or handler exception stops receiving for good; the pipe is not
-                        // re-listened.
+                        // A read exception stops receiving for good; the pipe is not re-listened.
                         break;
                     }
                 }
@@ -188,9 +194,9 @@ namespace Ixtelin.Component.FPSServiceEx
             len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
             var inBuffer = new byte[len];
-            // A single Read may return fewer than len bytes; the string would then be decoded from
-            // a partly filled buffer.
-            ioStream.Read(inBuffer, 0, len);
+            // A message may arrive in several chunks, so read until all len bytes are in.
+            for (int read = 0, count; read < len; read += count)
+                if ((count = ioStream.Read(inBuffer, read, len - read)) == 0) throw new EndOfStreamException();
 
             return streamEncoding.GetString(inBuffer);
         }

@@ -32,11 +32,11 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             try
             {
                 var url = string.Format("{0}/userfromtoken/{1}", apiUrl, token);
-                var httpClient = CreateHttpClient();
-                var response = await httpClient.GetAsync(url);
+                HttpResponseMessage response;
                 // The response is read after the client is disposed; this relies on the content
                 // being buffered by GetAsync's default completion option.
-                httpClient.Dispose();
+                using (var httpClient = CreateHttpClient())
+                    response = await httpClient.GetAsync(url);
                 responsStr = await response.Content.ReadAsStringAsync();
                 // Every non-success status and an empty body both yield a null value with the
                 // network flag false, so callers cannot tell them apart.

@@ -193,9 +193,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 StreamKey = ingest.StreamPath,
                 ShareURL = ShareLink
             };
-            // Not awaited: the broadcaster properties may still be being written when
-            // StartStreaming runs below.
-            SetStreamingInfo(_streamingInfo);
+            await SetStreamingInfo(_streamingInfo);
             var account = await FPSService.Instance.GetSelectedStreamingAccount();
             if (account == null)
             {
@@ -231,7 +229,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         /// Writes nothing unless key, URL and share link are all non-empty; the service name is
         /// switched to custom first.
         /// </summary>
-        private async void SetStreamingInfo(CustomRTMPParameter info)
+        private async Task SetStreamingInfo(CustomRTMPParameter info)
         {
             if (info == null) return;
             if (!string.IsNullOrEmpty(info.StreamKey) && !string.IsNullOrEmpty(info.RtmpURL) && !string.IsNullOrEmpty(info.ShareURL))

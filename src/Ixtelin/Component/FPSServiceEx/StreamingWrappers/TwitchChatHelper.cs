@@ -133,7 +133,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                     }
                     var streamingAccount = FPSConfigManager.GetSelectedStreamingAccount();
                     if (streamingAccount == null)
-                        return;
+                        break;
 
                     // Reconnects only while a streaming account is selected and Stop has not been
                     // called.
