@@ -23,10 +23,8 @@ namespace Ixtelin.Component.FPSServiceEx
                 // CreateInstanceAndUnwrap returns a proxy into the new domain only if Logger
                 // derives from MarshalByRefObject; otherwise the cast yields a copy living in this
                 // domain.
-                var fullName = Assembly.GetExecutingAssembly().FullName;
-                var logger = newDomain.CreateInstanceAndUnwrap(fullName,
+                return newDomain.CreateInstanceAndUnwrap(Assembly.GetExecutingAssembly().FullName,
                     "Ixtelin.Component.FPSServiceEx.Logger") as Logger;
-                return logger;
             }
             catch (Exception e)
             {

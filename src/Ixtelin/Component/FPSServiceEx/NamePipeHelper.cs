@@ -188,10 +188,8 @@ namespace Ixtelin.Component.FPSServiceEx
 
         public string ReadString()
         {
-            int len = 0;
-
             // Length prefix is two bytes, big-endian: bytes 0x01, 0x2C give 1*256+44 = 300 bytes.
-            len = ioStream.ReadByte() * 256;
+            int len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
             var inBuffer = new byte[len];
             // A message may arrive in several chunks, so read until all len bytes are in.
@@ -209,7 +207,7 @@ namespace Ixtelin.Component.FPSServiceEx
             // JSON.
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = UInt16.MaxValue;
             }
 
             ioStream.WriteByte((byte)(len / 256));

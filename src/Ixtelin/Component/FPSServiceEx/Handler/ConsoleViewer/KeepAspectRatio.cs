@@ -15,11 +15,9 @@ namespace Ixtelin.Component.FPSServiceEx.Handler.ConsoleViewer
 
         protected override async Task<HandleResult> DoExecuteAsync(int pid, string json)
         {
-            var isEnable = false;
             // The payload must be "true" or "false" in any case; anything else is ignored without
             // touching the viewer.
-            var isBool = bool.TryParse(json, out isEnable);
-            if (!isBool) return null;
+            if (!bool.TryParse(json, out var isEnable)) return null;
             await FPSService.Instance.KeepAspectRatioAsync(isEnable);
             return new HandleResult();
         }
