@@ -49,12 +49,11 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                         // A missing user_name gives a null Name rather than an exception, because
                         // the dynamic member access goes through a JObject.
                         string userName = resultObj.user_name;
-                        HitboxInfo _info = new HitboxInfo
+                        return new NetworkResult<HitboxInfo>(new HitboxInfo
                         {
                             Name = userName,
                             Token = token,
-                        };
-                        return new NetworkResult<HitboxInfo>(_info, false);
+                        }, false);
                     }
                     return new NetworkResult<HitboxInfo>(null, false);
                 }
@@ -100,16 +99,16 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             });
         }
 
-        internal static async Task<NetworkResult<bool>> UpdateTitle(HitboxInfo _info, string status, string gameName)
+        internal static async Task<NetworkResult<bool>> UpdateTitle(HitboxInfo info, string status, string gameName)
         {
             try
             {
                 // Returns before any query is built, so a missing account never reaches the
                 // service.
-                if (_info == null) return new NetworkResult<bool>(false);
+                if (info == null) return new NetworkResult<bool>(false);
                 XSplitServicesQuery query = new XSplitServicesQuery();
-                query["username"] = _info.Name;
-                query["authtoken"] = _info.Token;
+                query["username"] = info.Name;
+                query["authtoken"] = info.Token;
 
                 query["media_status"] = status;
                 var datas = await HitboxApiWrapper.GetGames(gameName);
@@ -329,9 +328,9 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             // Decompression happens in the handler; the explicit Accept-Encoding header asks the
             // server for the same gzip and deflate encodings.
             var handler = new HttpClientHandler() { AutomaticDecompression = System.Net.DecompressionMethods.GZip | System.Net.DecompressionMethods.Deflate };
-            var httpclien = new HttpClient(handler);
-            httpclien.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
-            return httpclien;
+            var httpClient = new HttpClient(handler);
+            httpClient.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
+            return httpClient;
         }
     }
 }

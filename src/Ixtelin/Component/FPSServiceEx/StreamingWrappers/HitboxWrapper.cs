@@ -82,8 +82,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             // Missing login or password short-circuits before any network call.
             if (parameter == null || string.IsNullOrEmpty(parameter.login) || string.IsNullOrEmpty(parameter.pass))
                 return default(NetworkResult<string>);
-            var token = await HitboxApiWrapper.GetToken(parameter);
-            return token;
+            return await HitboxApiWrapper.GetToken(parameter);
         }
 
         public string GetLoginUrl()
@@ -154,8 +153,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             // _title is stored before the update call, so a failed update still suppresses a retry
             // with the same title.
             _title = title;
-            var temp = await HitboxApiWrapper.UpdateTitle(_info, title.Status, title.GameName);
-            return temp.Result;
+            return (await HitboxApiWrapper.UpdateTitle(_info, title.Status, title.GameName)).Result;
         }
 
         public async Task<NetworkResult<bool>> SetTitleAsync(GameTitleInfo title)
@@ -168,8 +166,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 }
             }
             _title = title;
-            var result = await HitboxApiWrapper.UpdateTitle(_info, title.Status, title.GameName);
-            return result;
+            return await HitboxApiWrapper.UpdateTitle(_info, title.Status, title.GameName);
         }
 
         public async Task<StartStreamingResult> StartStreamingAsync(XsplitGame xsplitGame, object customParameter = null)
@@ -215,14 +212,12 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
 
         public async Task<bool> StopStreamingAsync()
         {
-            var result = await XSplitGameCasterEx.Instance.StopStreamingAsync(false);
-            return result;
+            return await XSplitGameCasterEx.Instance.StopStreamingAsync(false);
         }
 
         public bool CanStreaming()
         {
-            var result = _info != null;
-            return result;
+            return _info != null;
         }
 
         /// <summary>
@@ -254,8 +249,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 // The helper is built from the current _info, so the account must be set before
                 // chat starts.
                 this.chatHelper = new HitboxChatHelper(_info);
-                var result = this.chatHelper.Start(true);
-                return result;
+                return this.chatHelper.Start(true);
             }
             return true;
         }
@@ -265,8 +259,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             // Returns false without a helper, so InitChatAsync must run first.
             if (this.chatHelper == null)
                 return false;
-            var result = await this.chatHelper.SendChatMessage(msg);
-            return result;
+            return await this.chatHelper.SendChatMessage(msg);
         }
 
         public async Task CloseChatAsync()
