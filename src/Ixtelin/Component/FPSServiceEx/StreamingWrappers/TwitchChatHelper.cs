@@ -67,8 +67,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 }
                 catch (Exception e)
                 {
-                    var isLan = e.HelpLink;
-                    Debug.WriteLine($"TwitchChatHelper Initlize Error {isLan}");
+                    Debug.WriteLine($"TwitchChatHelper Initlize Error {e.HelpLink}");
                     // Clears the pending flag so a later Start is not blocked by the guard.
                     IsConnecting = false;
                     return false;
